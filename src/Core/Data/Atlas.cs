@@ -11,7 +11,7 @@ using System.Numerics;
 /// </summary>
 public class Atlas : IDisposable
 {
-    private string _filename = "Assets\\Atlas.png";
+    private string _filename = "Assets/Atlas.png";
 
 	public IntPtr AtlasTexture2D;
 

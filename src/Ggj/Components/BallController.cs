@@ -5,9 +5,7 @@ using Betwixt;
 using IxdaTec.Core;
 using IxdaTec.Core.Components;
 using IxdaTec.Core.Data;
-using IxdaTec.Core.Utilities;
 using SDL2;
-using Random = IxdaTec.Core.Utilities.Random;
 
 namespace IxdaTec.Ggj.Components;
 
@@ -235,11 +233,11 @@ public class BallController(Animation animation, AnimationData jumpAnim, IntPtr[
     {
         // The upper bound is exclusive here so every array index can be drawn; channel -1 picks
         // any free channel.
-        SDL_mixer.Mix_PlayChannel(-1, _wooshes[Random.Next(0, _wooshes.Length)], 0);
+        SDL_mixer.Mix_PlayChannel(-1, _wooshes[Utilities.Random.Next(0, _wooshes.Length)], 0);
     }
 
     private void PlayRandomDiefx()
     {
-        SDL_mixer.Mix_PlayChannel(-1, _diefx[Random.Next(0, _diefx.Length)], 0);
+        SDL_mixer.Mix_PlayChannel(-1, _diefx[Utilities.Random.Next(0, _diefx.Length)], 0);
     }
 }

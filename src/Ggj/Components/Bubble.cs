@@ -59,7 +59,7 @@ namespace IxdaTec.Ggj.Components
                 if (Vector3.Distance(GameObject.Transform.Position, _ballController.GameObject.Transform.Position) <
                     _radius)
                 {
-                    _animation.Play(_burstAnim, false, lerp:true);
+                    _animation.Play(_burstAnim, false, restart:true);
                     _arrow.Enabled = true;
                     _arrowDown.Enabled = true;
                     // EnterBubble runs before _empty is cleared, so the capture happens once and
@@ -96,7 +96,7 @@ namespace IxdaTec.Ggj.Components
                     _ballController.ExitBubble(this);
                     // The burst animation played in reverse (second argument true) stands for the
                     // bubble re-forming.
-                    _animation.Play(_burstAnim, true, lerp:true);
+                    _animation.Play(_burstAnim, true, restart:true);
                     PlayRandomInverseBurstSfx();
                     _arrow.Enabled = false;
                     _arrowDown.Enabled = false;
@@ -113,7 +113,7 @@ namespace IxdaTec.Ggj.Components
                 // Each later idle gap is a new random value from 2 to 12 seconds.
                 _idleRandomTimer   = (float)Utilities.Random.NextDouble(2, 12);
                 _idleCurrentTimer = 0;
-                _animation.Play(_idleAnim, lerp:true);
+                _animation.Play(_idleAnim, restart:true);
             }
             else
             {

@@ -36,7 +36,7 @@ namespace IxdaTec.Ggj.Components
 
             if (Utilities.IsInConvexPolygon(ref _ballPosition, ref _boundingPolygon))
             {
-                _ballController.Die(normalDie:true);
+                _ballController.Die(fromObstacle:true);
             }
         }
     }

@@ -1,0 +1,11 @@
+using IxdaTec.Core;
+
+namespace IxdaTec.Ggj;
+
+public static class Program
+{
+    public static void Main()
+    {
+        new Game();
+    }
+}
