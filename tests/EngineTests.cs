@@ -20,7 +20,7 @@ public class EngineTests
         using var run = new SceneRun(withScene: false);
         var mover = new GameObject("Mover");
         mover.AddComponent(new MoveRandom());
-        Assert.True(GameRun.Key("space", SDL.SDL_Scancode.SDL_SCANCODE_SPACE, () =>
+        Assert.True(GameRun.Key("space", () =>
         {
             mover.Update(0.5f);
             return mover.Transform.Position != Vector3.Zero;
@@ -59,7 +59,7 @@ public class EngineTests
         IntPtr[] sounds = [SDL_mixer.Mix_LoadWAV("Assets/Sfx/Woosh01.ogg"), SDL_mixer.Mix_LoadWAV("Assets/Sfx/Woosh02.ogg")];
         var player = new GameObject("Player");
         player.AddComponent(new PlayRandomSfx(sounds));
-        Assert.True(GameRun.Key("space", SDL.SDL_Scancode.SDL_SCANCODE_SPACE, () =>
+        Assert.True(GameRun.Key("space", () =>
         {
             player.Update(0.1f);
             return SceneRun.Playing(sounds);
@@ -72,13 +72,13 @@ public class EngineTests
         using var run = new SceneRun(withScene: false);
         var arrow = new GameObject("Arrow");
         arrow.AddComponent(new RotateArrows());
-        Assert.True(GameRun.Key("a", SDL.SDL_Scancode.SDL_SCANCODE_A, () =>
+        Assert.True(GameRun.Key("a", () =>
         {
             arrow.Update(0.1f);
             return arrow.Transform.Rotation != 0;
         }, "Harness", () => run.Step()));
         Assert.Equal(-0.5f, arrow.Transform.Rotation, 4);
-        Assert.True(GameRun.Key("d", SDL.SDL_Scancode.SDL_SCANCODE_D, () =>
+        Assert.True(GameRun.Key("d", () =>
         {
             arrow.Update(0.1f);
             return arrow.Transform.Rotation > -0.5f;

@@ -29,8 +29,9 @@ public class GameTests
     public void EscapeQuits()
     {
         using var run = new GameRun();
-        GameRun.Xdotool("search --name Deep keydown --window %1 Escape");
+        GameRun.Xdotool("search --name Deep windowfocus %1 keydown Escape");
         Assert.True(run.Ended(), "Escape did not end the loop");
+        GameRun.Xdotool("keyup Escape");
     }
 
     [Fact]
@@ -40,8 +41,8 @@ public class GameTests
         IntPtr window = GameRun.Window();
         Func<bool> fullscreen = () => (SDL.SDL_GetWindowFlags(window) & (uint)SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN_DESKTOP)
             == (uint)SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN_DESKTOP;
-        Assert.True(GameRun.Key("f", SDL.SDL_Scancode.SDL_SCANCODE_F, fullscreen), "F did not go fullscreen");
-        Assert.True(GameRun.Key("f", SDL.SDL_Scancode.SDL_SCANCODE_F, () => !fullscreen()), "a second F did not leave fullscreen");
+        Assert.True(GameRun.Key("f", fullscreen), "F did not go fullscreen");
+        Assert.True(GameRun.Key("f", () => !fullscreen()), "a second F did not leave fullscreen");
     }
 
     [Fact]
@@ -63,7 +64,7 @@ public class GameTests
             .SelectMany(g => g.Children.Append(g))
             .Select(g => g.GetComponent<Sprite>())
             .Where(s => s != null).ToArray();
-        Assert.True(GameRun.Key("q", SDL.SDL_Scancode.SDL_SCANCODE_Q, () => sprites.Where(s => s.CalculateBoundingPolygon).All(s => s.Debug)));
+        Assert.True(GameRun.Key("q", () => sprites.Where(s => s.CalculateBoundingPolygon).All(s => s.Debug)));
         Assert.DoesNotContain(sprites, s => !s.CalculateBoundingPolygon && s.Debug);
     }
 }

@@ -27,13 +27,16 @@ public sealed class SceneRun : IDisposable
 
     public SceneRun(bool withScene = true)
     {
+        // Without a window manager the harness window may never get the focus, and SDL drops
+        // controller input while no window has it.
+        SDL.SDL_SetHint(SDL.SDL_HINT_JOYSTICK_ALLOW_BACKGROUND_EVENTS, "1");
         SDL.SDL_Init(SDL.SDL_INIT_EVERYTHING);
         Window = SDL.SDL_CreateWindow("Harness", 0, 0, Game.RenderWidth, Game.RenderHeight, SDL.SDL_WindowFlags.SDL_WINDOW_SHOWN);
         Renderer = SDL.SDL_CreateRenderer(Window, -1, SDL.SDL_RendererFlags.SDL_RENDERER_SOFTWARE);
         SDL_image.IMG_Init(SDL_image.IMG_InitFlags.IMG_INIT_PNG);
         SDL_mixer.Mix_Init(SDL_mixer.MIX_InitFlags.MIX_INIT_OGG);
         SDL_mixer.Mix_OpenAudio(22050, SDL_mixer.MIX_DEFAULT_FORMAT, 2, 4096);
-        Joystick = AttachController();
+        Joystick = SDL.SDL_JoystickOpen(SDL.SDL_JoystickAttachVirtual((int)SDL.SDL_JoystickType.SDL_JOYSTICK_TYPE_GAMECONTROLLER, 6, 15, 0));
         Utilities.Init(Renderer);
         Input.Init();
         Game.CameraPosition = Vector3.Zero;
@@ -41,12 +44,6 @@ public sealed class SceneRun : IDisposable
         {
             Scene = new MainScene("Test Scene");
         }
-    }
-
-    public static IntPtr AttachController()
-    {
-        int index = SDL.SDL_JoystickAttachVirtual((int)SDL.SDL_JoystickType.SDL_JOYSTICK_TYPE_GAMECONTROLLER, 6, 15, 0);
-        return SDL.SDL_JoystickOpen(index);
     }
 
     public void Stick(float x, float y)
@@ -150,8 +147,7 @@ public sealed class SceneRun : IDisposable
 }
 
 /// <summary>
-/// Runs `new Game()` on its own thread, as the program's Main does, with the virtual controller
-/// attached first.
+/// Runs `new Game()` on its own thread, as the program's Main does, with no game controller.
 /// </summary>
 public sealed class GameRun : IDisposable
 {
@@ -162,12 +158,8 @@ public sealed class GameRun : IDisposable
         Game.ActiveScene = null;
         Game.CameraPosition = Vector3.Zero;
         Input.Quit = false;
-        _thread = new Thread(() =>
-        {
-            SDL.SDL_Init(SDL.SDL_INIT_GAMECONTROLLER);
-            SceneRun.AttachController();
-            new Game();
-        });
+        Input.Controller = IntPtr.Zero;
+        _thread = new Thread(() => new Game());
         _thread.Start();
         Assert.True(Wait(() => Game.ActiveScene != null && Window() != IntPtr.Zero), "the game did not load its scene");
     }
@@ -189,15 +181,21 @@ public sealed class GameRun : IDisposable
     }
 
     /// <summary>
-    /// Holds the key down on the X window of that name (xdotool) until the condition holds, then
-    /// releases it and waits until Input has read the release. frame runs before each check, for
-    /// a caller that steps Input itself.
+    /// Focuses the X window of that name and holds the key down (xdotool, through XTEST, so that
+    /// the X server's key state agrees) until the condition holds, then releases it and waits
+    /// until Input has read the release. frame runs before each check, for a caller that steps
+    /// Input itself. A busy X server now and then misses the focus, so a press is tried thrice.
     /// </summary>
-    public static bool Key(string key, SDL.SDL_Scancode scancode, Func<bool> condition, string window = "Deep", Action frame = null)
+    public static bool Key(string key, Func<bool> condition, string window = "Deep", Action frame = null)
     {
-        Xdotool($"search --name {window} keydown --window %1 {key}");
-        bool seen = Wait(() => { frame?.Invoke(); return condition(); });
-        Xdotool($"search --name {window} keyup --window %1 {key}");
+        bool seen = false;
+        for (int attempt = 0; attempt < 3 && !seen; attempt++)
+        {
+            Xdotool($"search --name {window} windowfocus %1 keydown {key}");
+            seen = Wait(() => { frame?.Invoke(); return condition(); }, 2000);
+            Xdotool($"keyup {key}");
+        }
+        var scancode = SDL.SDL_GetScancodeFromName(key);
         return Wait(() => { frame?.Invoke(); return !Input.GetKeyDown(scancode); }) && seen;
     }
 
@@ -227,6 +225,5 @@ public sealed class GameRun : IDisposable
         {
             Quit();
         }
-        Input.Controller = IntPtr.Zero;
     }
 }

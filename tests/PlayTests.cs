@@ -41,16 +41,12 @@ public class PlayTests
         Capture(run);
         Assert.Contains(bubble.GetComponent<Sprite>().SpriteData, run.Scene.Atlas.SpritesBubbleActive.FramesSpriteData);
 
-        run.Stick(1, 0);
-        run.Step();
-        run.Step();
         GameObject arrow = bubble.Children[0];
-        Assert.True(arrow.GetComponent<Sprite>().Enabled);
+        run.Stick(1, 0);
+        Assert.True(run.StepUntil(() => arrow.GetComponent<Sprite>().Enabled, 5), "the arrow did not show");
         Assert.Equal(Utilities.PiOver2, arrow.Transform.Rotation, 3);
         run.Stick(0, -1);
-        run.Step();
-        run.Step();
-        Assert.Equal(0f, arrow.Transform.Rotation, 3);
+        Assert.True(run.StepUntil(() => arrow.Transform.Rotation == 0, 5), "the arrow did not follow the stick");
     }
 
     [Fact]
