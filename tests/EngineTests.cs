@@ -12,6 +12,14 @@ namespace IxdaTec.Ggj.Tests;
 
 public class EngineTests
 {
+    /// <summary>
+    /// Adds a sibling under its object's parent on every Update.
+    /// </summary>
+    class Spawner : Component
+    {
+        public override void Update(float deltaTime) => new GameObject("Spawned", GameObject.Parent);
+    }
+
     static bool Near(Vector3 a, Vector3 b, float tolerance = 0.01f) => Vector3.Distance(a, b) < tolerance;
 
     [Fact]
@@ -128,6 +136,10 @@ public class EngineTests
         }
         Assert.Equal([frames[0], frames[1], frames[2], frames[2], frames[2], frames[2], frames[2], frames[2]], shown);
 
+        // Playing again shows the first frame at once, not the one left from the last play.
+        animation.Play(data);
+        Assert.Same(frames[0], sprite.SpriteData);
+
         shown.Clear();
         animation.Play(data, reverse: true);
         for (int i = 0; i < 6; i++)
@@ -182,7 +194,10 @@ public class EngineTests
         Assert.Same(other, child.Parent);
         Assert.Contains(child, other.Children);
 
+        // A child's Update may add an object under the parent that is walking its children.
+        child.AddComponent(new Spawner());
         other.Update(0);
+        Assert.Equal(2, other.Children.Count);
         Assert.False(child.Transform.IsDirty);
         other.Transform.Position = Vector3.One;
         Assert.True(child.Transform.IsDirty);

@@ -87,6 +87,9 @@ public class PlayTests
     {
         using var run = new SceneRun();
         GameObject ball = run.Ball;
+        // Below y 400 before any bubble was left, the ball goes back to its start above the first.
+        run.Step();
+        ball.Transform.Position = new Vector3(0, 450, 0);
         Capture(run);
 
         // B in a bubble drops the ball; B in the air puts it back at the bubble it left.

@@ -41,6 +41,13 @@ public class TextTests
             .Select(x => run.Pixel(100 + x, 140)));
         Assert.Equal(0u, run.Pixel(100, 135 + 11));
 
+        // New text on a title that does not move is laid out on the next step: "Up" is 14 wide.
+        run.Find("Game Title").GetComponent<TextBox>().Text = "Up";
+        run.Step();
+        DrawAt(run, 64);
+        Assert.Equal([0u, White, White, 0u, White, White, 0u], new[] { -14, -7, -2, -1, 0, 5, 6 }
+            .Select(x => run.Pixel(100 + x, 140)));
+
         // The first signpost's text, 27 characters of m3x6 4 apart, starts 8 above its board at
         // y -138; red glyphs on the white board.
         GameObject signpost = run.All("TextBox")[0];

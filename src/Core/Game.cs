@@ -83,7 +83,10 @@ namespace IxdaTec.Core
                     SDL.SDL_SetWindowMinimumSize(_window, RenderWidth, RenderHeight);
                     SDL.SDL_SetWindowTitle(_window, "Deep");
                     
-                    if (SDL_mixer.Mix_Init(SDL_mixer.MIX_InitFlags.MIX_INIT_MP3 | SDL_mixer.MIX_InitFlags.MIX_INIT_OGG) < 0)
+                    // Mix_Init returns the flags it could initialise, so a missing decoder shows as a
+                    // missing flag.
+                    var mixerFlags = SDL_mixer.MIX_InitFlags.MIX_INIT_MP3 | SDL_mixer.MIX_InitFlags.MIX_INIT_OGG;
+                    if ((SDL_mixer.Mix_Init(mixerFlags) & (int)mixerFlags) != (int)mixerFlags)
                     {
                         System.Console.WriteLine("SDL_Mixer could not initialize the Mp3 and Ogg decoders!");
                         success = false;
@@ -235,6 +238,10 @@ namespace IxdaTec.Core
             ActiveScene?.Dispose();
             Input.Close();
             
+            SDL.SDL_FreeCursor(_cursorNormal);
+            SDL.SDL_FreeCursor(_cursorClick);
+            SDL.SDL_FreeSurface(_cursorNormalSurface);
+            SDL.SDL_FreeSurface(_cursorClickSurface);
             SDL.SDL_DestroyTexture(_renderTexture);
             SDL.SDL_DestroyRenderer(_renderer);
             SDL.SDL_DestroyWindow(_window);

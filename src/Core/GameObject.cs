@@ -48,7 +48,8 @@ namespace IxdaTec.Core
             }
             
             // Components run in the order they were added, then children. A disabled object skips
-            // its whole subtree.
+            // its whole subtree. The children are copied first, since an Update may add or move
+            // objects under this one.
             foreach (var component in _componentsDictionary)
             {
                 if (component.Value.Enabled)
@@ -57,7 +58,7 @@ namespace IxdaTec.Core
                 }
             }
 
-            foreach (var child in Children)
+            foreach (var child in Children.ToArray())
             {
                 if (child.Enabled)
                 {

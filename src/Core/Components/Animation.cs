@@ -40,9 +40,8 @@ public class Animation : Component
                     _currentAnimIndex--;
                     if (_currentAnimIndex < 0) {
                         if (_loop) {
-                            // On wrap the index moves but the sprite is not set this tick, so the
-                            // wrapped frame shows one interval late.
                             _currentAnimIndex = _currentAnimationData.FramesSpriteData.Length - 1;
+                            _sprite.SpriteData = _currentAnimationData.FramesSpriteData[_currentAnimIndex];
                         } else {
                             Stop();
                         }
@@ -54,6 +53,7 @@ public class Animation : Component
                     if (_currentAnimIndex >= _currentAnimationData.FramesSpriteData.Length) {
                         if (_loop) {
                             _currentAnimIndex = 0;
+                            _sprite.SpriteData = _currentAnimationData.FramesSpriteData[_currentAnimIndex];
                         } else {
                             Stop();
                         }
@@ -86,6 +86,8 @@ public class Animation : Component
                 _reverse            = false;
                 _currentAnimIndex   = 0;
             }
+            // The start frame shows at once, for one interval, before the first advance.
+            _sprite.SpriteData = animationData.FramesSpriteData[_currentAnimIndex];
         }
         
         _timer              = 0F;

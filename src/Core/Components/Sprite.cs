@@ -24,7 +24,21 @@ public class Sprite : Component
     Vector2[] _boundingPolygon;
     Vector2   _boundingCenter;
 
-    public SpriteData SpriteData { get; set; }
+    SpriteData _spriteData;
+
+    /// <summary>
+    /// A new frame may differ in size or origin, so setting it marks the render rect for rebuilding.
+    /// </summary>
+    public SpriteData SpriteData
+    {
+        get => _spriteData;
+        set
+        {
+            _spriteData = value;
+            IsDirty     = true;
+        }
+    }
+
     public SDL.SDL_Color Color { get; set; }
     public bool      CalculateBoundingPolygon { get; set; }
     public bool      MouseOverSprite { get; private set; }
@@ -58,7 +72,7 @@ public class Sprite : Component
             MouseOverSprite = Utilities.IsInConvexPolygon(ref Input.MousePosition, ref _boundingPolygon);
             if (Input.GetKey(SDL.SDL_Scancode.SDL_SCANCODE_Q))
             {
-                // Toggles every frame that Q reads as held, so a long press flickers the outline.
+                // GetKey is true only on the frame Q goes down, so a press toggles the outline once.
                 Debug = !Debug;
             }
         }

@@ -31,13 +31,14 @@ public class TextBox : Component
         set
         {
             _text = value;
-            // Setting Text resizes the rect buffers but does not mark the component dirty, so the
-            // glyph map is rebuilt only on the next transform change.
+            // Setting Text resizes the rect buffers and marks the component dirty, so the next
+            // Update rebuilds the glyph map.
             _lines = value.Split('\n');
             int characterCount = _fontRenderer.CalculateCharacterCount(ref _lines);
             _textSourceRects = new SDL.SDL_Rect[characterCount];
             _textDestRects = new SDL.SDL_Rect[characterCount];
             _finalRects = new SDL.SDL_Rect[characterCount];
+            IsDirty = true;
         }
     }
 

@@ -46,6 +46,10 @@ public class BallController(Animation animation, AnimationData jumpAnim, IntPtr[
 
     private Bubble _currentBubble;
     private Bubble _lastBubble;
+    /// <summary>
+    /// Where the ball stood on its first Update; Die sends it back here until it has left a bubble.
+    /// </summary>
+    private Vector3? _startPosition;
 
     private Vector3 _jumpDirection;
 
@@ -59,6 +63,7 @@ public class BallController(Animation animation, AnimationData jumpAnim, IntPtr[
 
     public override void Update(float deltaTime)
     {
+        _startPosition ??= GameObject.Transform.Position;
         // Camera moves 2*deltaTime of the way to the ball each frame, so it lags behind and
         // catches up smoothly.
         Game.CameraPosition = Vector3.Lerp(Game.CameraPosition, GameObject.Transform.Position, 2 * deltaTime);
@@ -210,7 +215,7 @@ public class BallController(Animation animation, AnimationData jumpAnim, IntPtr[
 
     /// <summary>
     /// A death from an obstacle plays a random die sound, any other death plays the respawn sound.
-    /// The state is left as is; with no bubble left yet, the position stays too.
+    /// The state is left as is; with no bubble left yet, the ball goes back to its start.
     /// </summary>
     public void Die(bool fromObstacle = false)
     {
@@ -227,6 +232,8 @@ public class BallController(Animation animation, AnimationData jumpAnim, IntPtr[
         
         if (_lastBubble is not null)
             GameObject.Transform.Position = _lastBubble.GameObject.Transform.Position;
+        else
+            GameObject.Transform.Position = _startPosition.Value;
     }
     
     private void PlayRandomWoosh()
