@@ -44,8 +44,7 @@ public class MainScene(string name) : Scene(name)
     private IntPtr _sfxRespawn;
 
     /// <summary>
-    /// Grid step between neighbouring pieces. The layout also uses a literal -92 for upward and
-    /// leftward steps, so changing this alone makes vertical and horizontal spacing differ.
+    /// Grid step between neighbouring pieces.
     /// </summary>
     private const float Space = 92;
 
@@ -150,7 +149,7 @@ public class MainScene(string name) : Scene(name)
         lastPos = CreateSingleLineObstacle(ballController, lastPos, Direction.Right);
         
         // Double Jump
-        lastPos += new Vector3(0, -92, 0);
+        lastPos += new Vector3(0, -Space, 0);
         CreateTabela("suddenly double jump..", lastPos + new Vector3(0, -46, 0));
         // Bubble, obstacle, bubble going up: the middle slot is blocked, so crossing takes the
         // second jump.
@@ -162,7 +161,7 @@ public class MainScene(string name) : Scene(name)
         lastPos = CreateDoubleLineDoubleObstacle(ballController, lastPos, Direction.Right);
         
         // Primeiro Thingy
-        lastPos += new Vector3(0, -92, 0);
+        lastPos += new Vector3(0, -Space, 0);
         lastPos = CreateDoubleLineDoubleObstacle(ballController, lastPos, Direction.Up);
         CreateTabela("things could now rotate!..", lastPos + new Vector3(0, -46, 0));
         lastPos += new Vector3(Space, 0, 0);
@@ -170,11 +169,11 @@ public class MainScene(string name) : Scene(name)
         
         // Ultimo Blocaok
         CreateTabela("and like that..", lastPos + new Vector3(0, -46, 0));
-        lastPos += new Vector3(0, -92, 0);
+        lastPos += new Vector3(0, -Space, 0);
         lastPos = CreateLine(ballController, lastPos, 2, Direction.Up);
         
         // Hard Thing
-        lastPos += new Vector3(0, -92, 0);
+        lastPos += new Vector3(0, -Space, 0);
         // The hard variant puts a four-block rotator in the middle slot instead of a two-block
         // one.
         lastPos = CreateDoubleLineRotatedThingy(ballController, lastPos, Direction.Up, hard: true);
@@ -376,7 +375,7 @@ public class MainScene(string name) : Scene(name)
             {
                 case Direction.Up:
                     // Up means negative y, since positive y is downward on screen.
-                    last = startPos + new Vector3(0, -92 * i, 0);
+                    last = startPos + new Vector3(0, -Space * i, 0);
                     break;
                 case Direction.Right:
                     last = startPos + new Vector3(Space * i, 0, 0);
@@ -385,7 +384,7 @@ public class MainScene(string name) : Scene(name)
                     last = startPos + new Vector3(0, Space * i, 0);
                     break;
                 case Direction.Left:
-                    last = startPos + new Vector3(-92 * i, 0, 0);
+                    last = startPos + new Vector3(-Space * i, 0, 0);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
             }
@@ -404,7 +403,7 @@ public class MainScene(string name) : Scene(name)
             switch (direction)
             {
                 case Direction.Up:
-                    last = startPos + new Vector3(0, -92 * i, 0);
+                    last = startPos + new Vector3(0, -Space * i, 0);
                     break;
                 case Direction.Right:
                     last = startPos + new Vector3(Space * i, 0, 0);
@@ -413,7 +412,7 @@ public class MainScene(string name) : Scene(name)
                     last = startPos + new Vector3(0, Space * i, 0);
                     break;
                 case Direction.Left:
-                    last = startPos + new Vector3(-92 * i, 0, 0);
+                    last = startPos + new Vector3(-Space * i, 0, 0);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
             }
@@ -435,7 +434,7 @@ public class MainScene(string name) : Scene(name)
             switch (direction)
             {
                 case Direction.Up:
-                    last = startPos + new Vector3(0, -92 * i, 0);
+                    last = startPos + new Vector3(0, -Space * i, 0);
                     break;
                 case Direction.Right:
                     last = startPos + new Vector3(Space * i, 0, 0);
@@ -444,7 +443,7 @@ public class MainScene(string name) : Scene(name)
                     last = startPos + new Vector3(0, Space * i, 0);
                     break;
                 case Direction.Left:
-                    last = startPos + new Vector3(-92 * i, 0, 0);
+                    last = startPos + new Vector3(-Space * i, 0, 0);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
             }
@@ -467,7 +466,7 @@ public class MainScene(string name) : Scene(name)
             switch (direction)
             {
                 case Direction.Up:
-                    last = startPos + new Vector3(0, -92 * i, 0);
+                    last = startPos + new Vector3(0, -Space * i, 0);
                     break;
                 case Direction.Right:
                     last = startPos + new Vector3(Space * i, 0, 0);
@@ -476,7 +475,7 @@ public class MainScene(string name) : Scene(name)
                     last = startPos + new Vector3(0, Space * i, 0);
                     break;
                 case Direction.Left:
-                    last = startPos + new Vector3(-92 * i, 0, 0);
+                    last = startPos + new Vector3(-Space * i, 0, 0);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
             }
@@ -500,7 +499,7 @@ public class MainScene(string name) : Scene(name)
             switch (direction)
             {
                 case Direction.Up:
-                    last = startPos + new Vector3(0, -92 * i, 0);
+                    last = startPos + new Vector3(0, -Space * i, 0);
                     break;
                 case Direction.Right:
                     last = startPos + new Vector3(Space * i, 0, 0);
@@ -509,7 +508,7 @@ public class MainScene(string name) : Scene(name)
                     last = startPos + new Vector3(0, Space * i, 0);
                     break;
                 case Direction.Left:
-                    last = startPos + new Vector3(-92 * i, 0, 0);
+                    last = startPos + new Vector3(-Space * i, 0, 0);
                     break;
                 default: throw new ArgumentOutOfRangeException(nameof(direction), direction, null);
             }
