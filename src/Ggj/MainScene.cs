@@ -190,7 +190,7 @@ public class MainScene(string name) : Scene(name)
     /// </summary>
     private void CreateBubble(BallController ballController, Vector3 position)
     {
-        // Bola padr達o
+        // Bola padrão
         GameObject bubble = new GameObject("Bubble");
         Sprite bubbleSprite = new Sprite(Atlas.SpritesBubbleIdle01);
         bubble.AddComponent(bubbleSprite);
