@@ -348,16 +348,16 @@ public class MainScene(string name) : Scene(name)
     /// </summary>
     private void CreateTabela(string text, Vector3 position)
     {
-        GameObject obstacle = new GameObject("TextBox");
-        Sprite obstacleSprite = new Sprite(Atlas.SpritesTextBox01);
-        obstacle.AddComponent(obstacleSprite);
+        GameObject signpost = new GameObject("TextBox");
+        Sprite signpostSprite = new Sprite(Atlas.SpritesTextBox01);
+        signpost.AddComponent(signpostSprite);
 
-        GameObject text1 = new GameObject("Text", obstacle);
-        text1.AddComponent(new TextBox(text, DescriptionRenderer));
-        text1.Transform.Position = new Vector3(0, -8, 0);
+        GameObject signpostText = new GameObject("Text", signpost);
+        signpostText.AddComponent(new TextBox(text, DescriptionRenderer));
+        signpostText.Transform.Position = new Vector3(0, -8, 0);
         
-        obstacle.Transform.Position = position;
-        GameObjects.Add(obstacle);
+        signpost.Transform.Position = position;
+        GameObjects.Add(signpost);
     }
     #endregion
 
