@@ -69,7 +69,7 @@ namespace IxdaTec.Core
                     System.Console.WriteLine("Warning: Nearest texture filtering not enabled!");
                 }
 
-                SDL.SDL_SetHint("SDL_RENDER_VSYNC", "1");
+                SDL.SDL_SetHint(SDL.SDL_HINT_RENDER_VSYNC, "1");
                 SDL.SDL_CreateWindowAndRenderer(ScreenWidth, ScreenHeight, SDL.SDL_WindowFlags.SDL_WINDOW_SHOWN, out _window, out _renderer);
 
                 if (_window == IntPtr.Zero)

@@ -120,17 +120,16 @@ namespace IxdaTec.Core
 
                 if (e.type == SDL.SDL_EventType.SDL_MOUSEBUTTONDOWN)
                 {
-                    // SDL numbers the buttons 1 = left, 2 = middle, 3 = right. They are stored as
-                    // index 0 = left, 1 = right, 2 = middle.
-                    if (e.button.button == 1)
+                    // The buttons are stored as index 0 = left, 1 = right, 2 = middle.
+                    if (e.button.button == SDL.SDL_BUTTON_LEFT)
                     {
                         _mouseButtonDown[0] = true;
                     }
-                    if (e.button.button == 3)
+                    if (e.button.button == SDL.SDL_BUTTON_RIGHT)
                     {
                         _mouseButtonDown[1] = true;
                     }
-                    if (e.button.button == 2)
+                    if (e.button.button == SDL.SDL_BUTTON_MIDDLE)
                     {
                         _mouseButtonDown[2] = true;
                     }
@@ -138,15 +137,15 @@ namespace IxdaTec.Core
 
                 if (e.type == SDL.SDL_EventType.SDL_MOUSEBUTTONUP)
                 {
-                    if (e.button.button == 1)
+                    if (e.button.button == SDL.SDL_BUTTON_LEFT)
                     {
                         _mouseButtonUp[0] = true;
                     }
-                    if (e.button.button == 3)
+                    if (e.button.button == SDL.SDL_BUTTON_RIGHT)
                     {
                         _mouseButtonUp[1] = true;
                     }
-                    if (e.button.button == 2)
+                    if (e.button.button == SDL.SDL_BUTTON_MIDDLE)
                     {
                         _mouseButtonUp[2] = true;
                     }
