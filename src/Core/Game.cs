@@ -32,7 +32,7 @@ namespace IxdaTec.Core
         private IntPtr _cursorClick = IntPtr.Zero;
 
         private bool _quit;
-        private bool _maximized;
+        private bool _fullscreen;
 
         private readonly Stopwatch _stopwatch;
         
@@ -180,15 +180,15 @@ namespace IxdaTec.Core
             // only once.
             if (Input.GetKey(SDL.SDL_Scancode.SDL_SCANCODE_F))
             {
-                if (_maximized == false)
+                if (_fullscreen == false)
                 {
                     SDL.SDL_SetWindowFullscreen(_window, (uint)SDL.SDL_WindowFlags.SDL_WINDOW_FULLSCREEN_DESKTOP);
-                    _maximized = true;
+                    _fullscreen = true;
                 }
                 else
                 {
                     SDL.SDL_SetWindowFullscreen(_window, 0);
-                    _maximized = false;
+                    _fullscreen = false;
                 }
             }
 

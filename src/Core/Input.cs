@@ -101,7 +101,7 @@ namespace IxdaTec.Core
 
             // The gamepad is read before events are pumped, so its state comes from the previous
             // frame's pump.
-            PoolGamepad();
+            PollGamepad();
             
             while (SDL.SDL_PollEvent(out var e) != 0)
             {
@@ -250,7 +250,7 @@ namespace IxdaTec.Core
             return false;
         }
         
-        private static void PoolGamepad()
+        private static void PollGamepad()
         {
             // Without a controller the axes stay 0 and every button query returns false.
             if (Controller != IntPtr.Zero)
